@@ -2,8 +2,6 @@ namespace Metronome
 {
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Ink;
-    using System.Windows.Media.Animation;
     using Microsoft.Phone.Controls;
 
     public partial class AboutPage : PhoneApplicationPage

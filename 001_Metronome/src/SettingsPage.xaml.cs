@@ -3,8 +3,6 @@ namespace Metronome
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Ink;
-    using System.Windows.Media.Animation;
     using Microsoft.Phone.Controls;
 
     public partial class SettingsPage : PhoneApplicationPage

@@ -75,7 +75,7 @@ namespace Metronome.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The metronome is a simple timing device used to keep time between sounds, usually in music.
+        ///   Looks up a localized string similar to The metronome is a simple timing device used to keep time between sounds, usually in music. Version {0}.
         /// </summary>
         public static string AboutPage_Description {
             get {

@@ -77,5 +77,10 @@ namespace SolveNor
             : base(execute)
         {
         }
+
+        public DelegateCommand(Action execute)
+            : base(p => execute())
+        {
+        }
     }
 }

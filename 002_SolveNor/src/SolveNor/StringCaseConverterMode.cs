@@ -1,0 +1,9 @@
+namespace SolveNor
+{
+	public enum StringCaseConverterMode
+	{
+		None,
+		ToLower,
+		ToUpper,
+	}
+}

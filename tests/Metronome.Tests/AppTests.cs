@@ -1,0 +1,339 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using Metronome;
+using Microsoft.Phone.Shell;
+using Windows.ApplicationModel.Store;
+using Xunit;
+
+namespace Metronome.Tests
+{
+    /// <summary>
+    /// The app's jobs (A1 to A8), run as the host runs them: App, its pages and their view models.
+    /// </summary>
+    public class AppTests
+    {
+        private const string TotalTimeKey = "DonateTimerService_TotalTime";
+
+        [Fact]
+        public void LaunchLoadsDefaultsAndOpensTheLocalizedMainPage()
+        {
+            Phone.Start();
+
+            var storage = DataStorage.Current;
+            Assert.Equal(60, storage.CurrentTempo.Value);
+            Assert.Equal("Larghetto", storage.CurrentTempo.Description);
+            Assert.Equal("Beep", storage.CurrentSound.Description);
+            Assert.Equal(new[] { BeatState.Default, BeatState.Default, BeatState.Default, BeatState.Strong }, storage.Beats.Select(b => b.State));
+            Assert.Same(storage, Phone.Main.DataStorage);
+            Assert.IsType<LocalizedStrings>(Application.Current.Resources["LocalizedStrings"]);
+            Assert.NotNull(PhoneApplicationService.Current);
+            Assert.Equal("en-US", App.RootFrame.Language.IetfLanguageTag);
+            Assert.Equal(FlowDirection.LeftToRight, App.RootFrame.FlowDirection);
+            Assert.Same(App.RootFrame, Application.Current.RootVisual);
+
+            var page = Assert.IsType<MainPage>(Phone.Page);
+            Assert.IsType<Grid>(page.FindName("ContentPanel"));
+            Assert.Equal(new[] { "Settings", "About" }, page.ApplicationBar.Buttons.Cast<IApplicationBarMenuItem>().Select(b => b.Text));
+        }
+
+        [Fact]
+        public void StartPlaysTheBeatsInOrderAtTheTempoAndStopResets()
+        {
+            Phone.Start();
+            var main = Phone.Main;
+            main.BeatPlayerService.BeatsCount = 3;
+            main.DataStorage.Beats[0].State = BeatState.Strong;
+            main.DataStorage.Beats[1].State = BeatState.Mute;
+            main.DataStorage.TempoIndex = 26;
+            Beat current = null;
+
+            // Tempo 120: beats at 0, 0.5, 1 and 1.5 seconds; the fourth wraps to the first.
+            var output = Phone.Capture(() =>
+            {
+                main.StartStopCommand.Execute(null);
+                Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.UserIdleDetectionMode);
+                Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.ApplicationIdleDetectionMode);
+                Thread.Sleep(1750);
+                current = main.BeatPlayerService.CurrentBeat;
+                main.StartStopCommand.Execute(null);
+            });
+
+            Assert.Equal(new[] { "Sound: Sounds/Beep1_H.wav", "Sound: Sounds/Beep1_L.wav", "Sound: Sounds/Beep1_H.wav" }, Phone.Lines(output, "Sound:"));
+            Assert.Same(main.DataStorage.Beats[0], current);
+            Assert.False(main.BeatPlayerService.IsEnabled);
+            Thread.Sleep(100);
+            Assert.Null(main.BeatPlayerService.CurrentBeat);
+            Assert.Equal(IdleDetectionMode.Enabled, PhoneApplicationService.Current.UserIdleDetectionMode);
+
+            // The donation timer ran while playing.
+            TimeSpan played;
+            Assert.True(IsolatedStorageSettings.ApplicationSettings.TryGetValue(TotalTimeKey, out played));
+            Assert.InRange(played.TotalSeconds, 1.5, 5);
+
+            // A new start begins on the first beat again.
+            output = Phone.Capture(() =>
+            {
+                main.StartStopCommand.Execute(null);
+                Thread.Sleep(100);
+                main.StartStopCommand.Execute(null);
+            });
+            Assert.Equal(new[] { "Sound: Sounds/Beep1_H.wav" }, Phone.Lines(output, "Sound:"));
+        }
+
+        [Fact]
+        public void TappingABeatCyclesItsState()
+        {
+            Phone.Start();
+            var beat = Phone.Main.DataStorage.Beats[0];
+
+            Phone.Main.BeatStateToggleCommand.Execute(beat);
+            Assert.Equal(BeatState.Strong, beat.State);
+            Phone.Main.BeatStateToggleCommand.Execute(beat);
+            Assert.Equal(BeatState.Mute, beat.State);
+            Phone.Main.BeatStateToggleCommand.Execute(beat);
+            Assert.Equal(BeatState.Default, beat.State);
+        }
+
+        [Fact]
+        public void SettingsChangeTempoBeatsAndSound()
+        {
+            Phone.Start();
+            Phone.Tap("Settings");
+            var page = Assert.IsType<SettingsPage>(Phone.Page);
+            var settings = (SettingsPageViewModel)page.DataContext;
+
+            settings.DataStorage.TempoIndex = 26;
+            Assert.Equal(120, settings.DataStorage.CurrentTempo.Value);
+            Assert.Equal("Allegro", settings.DataStorage.CurrentTempo.Description);
+
+            settings.BeatPlayerService.BeatsCount = 6;
+            Assert.Equal(new[] { BeatState.Default, BeatState.Default, BeatState.Default, BeatState.Strong, BeatState.Default, BeatState.Default }, settings.DataStorage.Beats.Select(b => b.State));
+            settings.BeatPlayerService.BeatsCount = 2;
+            Assert.Equal(new[] { BeatState.Default, BeatState.Default }, settings.DataStorage.Beats.Select(b => b.State));
+
+            settings.DataStorage.SoundIndex = 2;
+            Assert.Equal("Metronome", settings.DataStorage.CurrentSound.Description);
+
+            // The sliders round to whole values and keep beats at 1 or more, sound at 0 or more.
+            var tempo = (Slider)page.FindName("TempoSlider");
+            var beats = (Slider)page.FindName("BeatsSlider");
+            var sound = (Slider)page.FindName("SoundSlider");
+            tempo.Value = 3.6;
+            beats.Value = 0.3;
+            sound.Value = -0.6;
+            Assert.Equal(4, tempo.Value);
+            Assert.Equal(1, beats.Value);
+            Assert.Equal(0, sound.Value);
+        }
+
+        [Fact]
+        public void ATempoChangeWhilePlayingRestartsOnTheFirstBeat()
+        {
+            Phone.Start();
+            var main = Phone.Main;
+
+            var output = Phone.Capture(() =>
+            {
+                main.StartStopCommand.Execute(null);
+                Thread.Sleep(200);
+                main.DataStorage.TempoIndex = 26;
+                Thread.Sleep(200);
+                main.StartStopCommand.Execute(null);
+            });
+
+            // At tempo 60 only one beat falls in 0.4 seconds; the restart plays the first beat again.
+            Assert.Equal(new[] { "Sound: Sounds/Beep1_L.wav", "Sound: Sounds/Beep1_L.wav" }, Phone.Lines(output, "Sound:"));
+        }
+
+        [Fact]
+        public void BeatsCountBelowOneIsRefused()
+        {
+            Phone.Start();
+
+            Assert.Throws<InvalidOperationException>(() => Phone.Main.BeatPlayerService.BeatsCount = 0);
+            Assert.Equal(4, Phone.Main.DataStorage.Beats.Count);
+        }
+
+        [Fact]
+        public void DeactivatingOrClosingSavesTheSettingsForTheNextLaunch()
+        {
+            Phone.Start();
+            DataStorage.Current.TempoIndex = 26;
+            DataStorage.Current.SoundIndex = 3;
+            DataStorage.Current.Beats[0].State = BeatState.Mute;
+            PhoneApplicationService.Current.RaiseDeactivated();
+
+            Phone.Start(false);
+            Assert.Equal(120, DataStorage.Current.CurrentTempo.Value);
+            Assert.Equal("Ping", DataStorage.Current.CurrentSound.Description);
+            Assert.Equal(new[] { BeatState.Mute, BeatState.Default, BeatState.Default, BeatState.Strong }, DataStorage.Current.Beats.Select(b => b.State));
+
+            BeatPlayerService.Current.BeatsCount = 2;
+            PhoneApplicationService.Current.RaiseClosing();
+
+            Phone.Start(false);
+            Assert.Equal(new[] { BeatState.Mute, BeatState.Default }, DataStorage.Current.Beats.Select(b => b.State));
+            Assert.Equal(2, BeatPlayerService.Current.BeatsCount);
+        }
+
+        [Fact]
+        public void LoadingFallsBackOnBadIndexesAndOnAMissingOrUnreadableFile()
+        {
+            WriteStore("<DataStorage><TempoIndex>99</TempoIndex><SoundIndex>-1</SoundIndex><Beats><Beat><State>Strong</State></Beat></Beats></DataStorage>");
+            Phone.Start(false);
+            Assert.Equal(0, DataStorage.Current.TempoIndex);
+            Assert.Equal(40, DataStorage.Current.CurrentTempo.Value);
+            Assert.Equal("Beep", DataStorage.Current.CurrentSound.Description);
+            Assert.Equal(BeatState.Strong, DataStorage.Current.Beats.Single().State);
+
+            WriteStore("not xml");
+            Phone.Start(false);
+            Assert.Equal(60, DataStorage.Current.CurrentTempo.Value);
+            Assert.Equal(4, DataStorage.Current.Beats.Count);
+
+            Phone.Start();
+            Assert.Equal(60, DataStorage.Current.CurrentTempo.Value);
+            Assert.Equal(4, DataStorage.Current.Beats.Count);
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionRatesAndDonates()
+        {
+            Phone.Start();
+            Phone.Tap("About");
+            var about = (AboutPageViewModel)Assert.IsType<AboutPage>(Phone.Page).DataContext;
+
+            Assert.EndsWith("Version " + typeof(App).Assembly.GetName().Version, about.Description);
+            Assert.Equal(string.Empty, about.DonateInformation);
+
+            var output = Phone.Capture(() =>
+            {
+                about.RateCommand.Execute(null);
+                about.DonateCommand.Execute(null);
+            });
+            Assert.Contains("Store: review task", output);
+            Assert.Contains("Store: purchase requested for metronome_donate", output);
+            Assert.DoesNotContain("fulfillment", output);
+            Assert.Equal(string.Empty, about.DonateInformation);
+
+            try
+            {
+                CurrentApp.LicenseInformation.ProductLicenses["metronome_donate"] = new ProductLicense { IsActive = true };
+                output = Phone.Capture(() => about.DonateCommand.Execute(null));
+                Assert.Contains("Store: fulfillment reported for metronome_donate", output);
+                Assert.Equal("Thank you very much for your donation!", about.DonateInformation);
+            }
+            finally
+            {
+                CurrentApp.LicenseInformation.ProductLicenses["metronome_donate"] = null;
+            }
+        }
+
+        [Fact]
+        public void AfterThirtyMinutesPlayedTheMainPageAsksOnceForADonation()
+        {
+            StoreTotalTime(TimeSpan.FromMinutes(31));
+
+            var output = Phone.Capture(() => Phone.Start(false), "ok\n");
+            Assert.Contains("MessageBox: Support: Enjoying the app?", output);
+            Assert.Contains("Store: purchase requested for metronome_donate", output);
+
+            // Back from another page is no fresh navigation; a new launch does not ask again.
+            output = Phone.Capture(() =>
+            {
+                Phone.Tap("About");
+                App.RootFrame.GoBack();
+                Phone.Start(false);
+            }, "ok\n");
+            Assert.DoesNotContain("MessageBox", output);
+        }
+
+        [Fact]
+        public void TheReminderWaitsForThirtyMinutesAndNeverFollowsADonation()
+        {
+            StoreTotalTime(TimeSpan.FromMinutes(29));
+            var output = Phone.Capture(() => Phone.Start(false));
+            Assert.DoesNotContain("MessageBox", output);
+
+            // Cancel still counts as asked.
+            StoreTotalTime(TimeSpan.FromMinutes(31));
+            output = Phone.Capture(() => Phone.Start(false), "no\n");
+            Assert.Contains("MessageBox", output);
+            Assert.DoesNotContain("Store:", output);
+            output = Phone.Capture(() => Phone.Start(false));
+            Assert.DoesNotContain("MessageBox", output);
+
+            StoreTotalTime(TimeSpan.FromMinutes(31));
+            try
+            {
+                CurrentApp.LicenseInformation.ProductLicenses["metronome_donate"] = new ProductLicense { IsActive = true };
+                output = Phone.Capture(() => Phone.Start(false));
+                Assert.DoesNotContain("MessageBox", output);
+            }
+            finally
+            {
+                CurrentApp.LicenseInformation.ProductLicenses["metronome_donate"] = null;
+            }
+        }
+
+        [Fact]
+        public void ClosingWithoutPlayingAddsNoTime()
+        {
+            Phone.Start();
+            PhoneApplicationService.Current.RaiseClosing();
+
+            TimeSpan played;
+            Assert.False(IsolatedStorageSettings.ApplicationSettings.TryGetValue(TotalTimeKey, out played));
+        }
+
+        [Fact]
+        public void TheAppBarOpensPagesBackReturnsAndAResetClearsTheBackStack()
+        {
+            Phone.Start();
+            var main = Phone.Page;
+
+            Phone.Tap("Settings");
+            var settings = Assert.IsType<SettingsPage>(Phone.Page);
+            Assert.IsType<Slider>(settings.FindName("TempoSlider"));
+            Assert.IsType<Slider>(settings.FindName("BeatsSlider"));
+            Assert.IsType<Slider>(settings.FindName("SoundSlider"));
+            App.RootFrame.GoBack();
+            Assert.Same(main, Phone.Page);
+
+            Phone.Tap("About");
+            Assert.IsType<AboutPage>(Phone.Page);
+            App.RootFrame.GoBack();
+            Assert.Same(main, Phone.Page);
+            Assert.False(App.RootFrame.CanGoBack);
+
+            // A New navigation keeps the back stack, unless it follows a Reset.
+            Phone.Tap("Settings");
+            App.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+            Assert.True(App.RootFrame.CanGoBack);
+            App.RootFrame.Reset();
+            App.RootFrame.Navigate(new Uri("/Pages/AboutPage.xaml", UriKind.Relative));
+            Assert.False(App.RootFrame.CanGoBack);
+        }
+
+        private static void StoreTotalTime(TimeSpan time)
+        {
+            Phone.ClearStore();
+            IsolatedStorageSettings.ApplicationSettings[TotalTimeKey] = time;
+        }
+
+        private static void WriteStore(string dataStorageXml)
+        {
+            Phone.ClearStore();
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var writer = new StreamWriter(store.OpenFile("DataStorage.xml", FileMode.Create)))
+            {
+                writer.Write(dataStorageXml);
+            }
+        }
+    }
+}
