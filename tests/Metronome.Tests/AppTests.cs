@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -46,43 +47,45 @@ namespace Metronome.Tests
         {
             Phone.Start();
             var main = Phone.Main;
-            main.BeatPlayerService.BeatsCount = 3;
-            main.DataStorage.Beats[0].State = BeatState.Strong;
-            main.DataStorage.Beats[1].State = BeatState.Mute;
+            var player = main.BeatPlayerService;
+            var beats = main.DataStorage.Beats;
+            player.BeatsCount = 3;
+            beats[0].State = BeatState.Strong;
+            beats[1].State = BeatState.Mute;
             main.DataStorage.TempoIndex = 26;
-            Beat current = null;
+            var played = Phone.PlayedBeats(player);
+            var clock = Stopwatch.StartNew();
 
-            // Tempo 120: beats at 0, 0.5, 1 and 1.5 seconds; the fourth wraps to the first.
+            // Tempo 120: five beats take two seconds; the fourth wraps to the first.
             var output = Phone.Capture(() =>
             {
                 main.StartStopCommand.Execute(null);
                 Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.UserIdleDetectionMode);
                 Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.ApplicationIdleDetectionMode);
-                Thread.Sleep(1750);
-                current = main.BeatPlayerService.CurrentBeat;
+                Phone.WaitFor(() => played.Count == 5);
+                clock.Stop();
                 main.StartStopCommand.Execute(null);
             });
 
+            Assert.Equal(new[] { beats[0], beats[1], beats[2], beats[0], beats[1] }, played);
+            Assert.InRange(clock.Elapsed.TotalSeconds, 1.8, 3);
             Assert.Equal(new[] { "Sound: Sounds/Beep1_H.wav", "Sound: Sounds/Beep1_L.wav", "Sound: Sounds/Beep1_H.wav" }, Phone.Lines(output, "Sound:"));
-            Assert.Same(main.DataStorage.Beats[0], current);
-            Assert.False(main.BeatPlayerService.IsEnabled);
+            Assert.False(player.IsEnabled);
             Thread.Sleep(100);
-            Assert.Null(main.BeatPlayerService.CurrentBeat);
+            Assert.Null(player.CurrentBeat);
             Assert.Equal(IdleDetectionMode.Enabled, PhoneApplicationService.Current.UserIdleDetectionMode);
 
             // The donation timer ran while playing.
-            TimeSpan played;
-            Assert.True(IsolatedStorageSettings.ApplicationSettings.TryGetValue(TotalTimeKey, out played));
-            Assert.InRange(played.TotalSeconds, 1.5, 5);
+            TimeSpan time;
+            Assert.True(IsolatedStorageSettings.ApplicationSettings.TryGetValue(TotalTimeKey, out time));
+            Assert.InRange(time.TotalSeconds, 1.8, 5);
 
             // A new start begins on the first beat again.
-            output = Phone.Capture(() =>
-            {
-                main.StartStopCommand.Execute(null);
-                Thread.Sleep(100);
-                main.StartStopCommand.Execute(null);
-            });
-            Assert.Equal(new[] { "Sound: Sounds/Beep1_H.wav" }, Phone.Lines(output, "Sound:"));
+            played.Clear();
+            main.StartStopCommand.Execute(null);
+            Phone.WaitFor(() => played.Count == 1);
+            main.StartStopCommand.Execute(null);
+            Assert.Same(beats[0], played.Single());
         }
 
         [Fact]
@@ -136,18 +139,19 @@ namespace Metronome.Tests
         {
             Phone.Start();
             var main = Phone.Main;
+            main.DataStorage.TempoIndex = 0;
+            var played = Phone.PlayedBeats(main.BeatPlayerService);
 
-            var output = Phone.Capture(() =>
-            {
-                main.StartStopCommand.Execute(null);
-                Thread.Sleep(200);
-                main.DataStorage.TempoIndex = 26;
-                Thread.Sleep(200);
-                main.StartStopCommand.Execute(null);
-            });
+            // At tempo 40 the second beat would come 1.5 seconds after the first; the restart plays
+            // the first beat again at once.
+            main.StartStopCommand.Execute(null);
+            Phone.WaitFor(() => played.Count == 1);
+            main.DataStorage.TempoIndex = 26;
+            var restarted = SpinWait.SpinUntil(() => played.Count == 2, 1000);
+            main.StartStopCommand.Execute(null);
 
-            // At tempo 60 only one beat falls in 0.4 seconds; the restart plays the first beat again.
-            Assert.Equal(new[] { "Sound: Sounds/Beep1_L.wav", "Sound: Sounds/Beep1_L.wav" }, Phone.Lines(output, "Sound:"));
+            Assert.True(restarted);
+            Assert.Equal(new[] { main.DataStorage.Beats[0], main.DataStorage.Beats[0] }, played);
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Threading;
 using Metronome;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -54,6 +56,31 @@ namespace Metronome.Tests
         public static void Tap(string text)
         {
             Page.ApplicationBar.Buttons.Cast<ApplicationBarIconButton>().Single(b => b.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// The beats that the player shows as CurrentBeat from now on, in order.
+        /// </summary>
+        public static List<Beat> PlayedBeats(BeatPlayerService player)
+        {
+            var played = new List<Beat>();
+            player.PropertyChanged += (sender, e) =>
+            {
+                var beat = player.CurrentBeat;
+                if (e.PropertyName == BeatPlayerService.CurrentBeatPropertyName && beat != null)
+                {
+                    lock (played)
+                    {
+                        played.Add(beat);
+                    }
+                }
+            };
+            return played;
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            Assert.True(SpinWait.SpinUntil(condition, 10000));
         }
 
         /// <summary>
