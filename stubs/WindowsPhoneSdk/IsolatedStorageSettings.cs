@@ -3,8 +3,6 @@
 // of ApplicationSettings, so that they survive a restart.
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
-using System.Linq;
 
 namespace System.IO.IsolatedStorage
 {
