@@ -1,9 +1,13 @@
 // A stand-in for the Windows Phone SDK (Silverlight's controls and navigation): the types and
-// members that the project's code and XAML use. It renders nothing and evaluates no binding.
+// members that the project's code and XAML use. It renders nothing; of data binding it evaluates only
+// what carries a user's input (see XamlLoader.cs).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Navigation;
 using System.Xml.Linq;
@@ -43,13 +47,97 @@ namespace System.Windows.Controls
 
     public class Button : ContentControl
     {
+        public ICommand Command { get; set; }
+
+        public object CommandParameter { get; set; }
+
+        /// <summary>
+        /// The user's tap: runs Command with CommandParameter when CanExecute allows.
+        /// </summary>
+        public void PerformClick()
+        {
+            if (this.Command != null && this.Command.CanExecute(this.CommandParameter))
+            {
+                this.Command.Execute(this.CommandParameter);
+            }
+        }
     }
 
     public class ItemsControl : FrameworkElement
     {
+        private readonly List<ContentControl> containers = new List<ContentControl>();
+
+        private IEnumerable itemsSource;
+
         public ItemsPanelTemplate ItemsPanel { get; set; }
 
         public DataTemplate ItemTemplate { get; set; }
+
+        /// <summary>
+        /// Setting it makes the ItemTemplate once for each item, in a container whose DataContext is
+        /// the item; a collection that notifies its changes has its items made again on each change.
+        /// </summary>
+        public IEnumerable ItemsSource
+        {
+            get
+            {
+                return this.itemsSource;
+            }
+
+            set
+            {
+                var old = this.itemsSource as INotifyCollectionChanged;
+                if (old != null)
+                {
+                    old.CollectionChanged -= this.ItemsSource_CollectionChanged;
+                }
+
+                this.itemsSource = value;
+                var notifying = value as INotifyCollectionChanged;
+                if (notifying != null)
+                {
+                    notifying.CollectionChanged += this.ItemsSource_CollectionChanged;
+                }
+                this.MakeItems();
+            }
+        }
+
+        /// <summary>
+        /// Beyond the real SDK, for the host and tests: the button made for the item at index, null
+        /// when there is none.
+        /// </summary>
+        public Button ButtonOf(int index)
+        {
+            return index >= 0 && index < this.containers.Count ? FindButton(this.containers[index].Content) : null;
+        }
+
+        private static Button FindButton(object element)
+        {
+            var button = element as Button;
+            var panel = element as Panel;
+            if (button == null && panel != null)
+            {
+                button = panel.Children.Select(FindButton).FirstOrDefault(b => b != null);
+            }
+            return button;
+        }
+
+        private void ItemsSource_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.MakeItems();
+        }
+
+        private void MakeItems()
+        {
+            this.containers.Clear();
+            foreach (var item in this.itemsSource ?? new object[0])
+            {
+                var container = new ContentControl { DataContext = item };
+                container.Content = XamlLoader.LoadContent(this.ItemTemplate, container);
+                container.UpdateBindings();
+                this.containers.Add(container);
+            }
+        }
     }
 
     public class ItemsPanelTemplate : FrameworkTemplate
@@ -63,7 +151,13 @@ namespace System.Windows.Controls
         public event EventHandler<RoutedPropertyChangedEventArgs<double>> ValueChanged;
 
         /// <summary>
-        /// Setting a new value raises ValueChanged with the old and the new value.
+        /// The TwoWay binding of Value, if any.
+        /// </summary>
+        internal BindingExpression ValueBinding { get; set; }
+
+        /// <summary>
+        /// Setting a new value raises ValueChanged with the old and the new value; then a TwoWay
+        /// binding takes the value the slider holds back to its source.
         /// </summary>
         public double Value
         {
@@ -85,6 +179,10 @@ namespace System.Windows.Controls
                 if (handler != null)
                 {
                     handler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, value));
+                }
+                if (this.ValueBinding != null)
+                {
+                    this.ValueBinding.UpdateSource();
                 }
             }
         }
@@ -185,6 +283,7 @@ namespace System.Windows.Controls
             this.current = entry;
             this.Content = entry.Page;
             entry.Page.NavigationService = new NavigationService(this);
+            entry.Page.UpdateBindings();
             var e = new NavigationEventArgs(entry.Page, entry.Source, mode);
             var navigated = this.Navigated;
             if (navigated != null)

@@ -1,5 +1,6 @@
 // A stand-in for the Windows Phone SDK (Silverlight's System.Windows): the types and members that
-// the project's code and XAML use, doing plain work. It renders nothing and evaluates no binding.
+// the project's code and XAML use, doing plain work. It renders nothing; of data binding it evaluates
+// only what carries a user's input (see XamlLoader.cs).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -182,6 +183,11 @@ namespace System.Windows
     {
         internal readonly Dictionary<string, object> Names = new Dictionary<string, object>();
 
+        /// <summary>
+        /// The bindings read from this element's DataContext: a page's, or an item container's.
+        /// </summary>
+        internal readonly List<BindingExpression> Bindings = new List<BindingExpression>();
+
         public object DataContext { get; set; }
 
         public XmlLanguage Language { get; set; }
@@ -192,6 +198,14 @@ namespace System.Windows
         {
             object element;
             return this.Names.TryGetValue(name, out element) ? element : null;
+        }
+
+        internal void UpdateBindings()
+        {
+            foreach (var binding in this.Bindings)
+            {
+                binding.UpdateTarget();
+            }
         }
 
         protected virtual Size MeasureOverride(Size availableSize)
@@ -216,10 +230,13 @@ namespace System.Windows
     }
 
     /// <summary>
-    /// Templates are kept, not expanded: the stand-in renders nothing.
+    /// Templates keep their XAML: an ItemsControl makes a DataTemplate's content for each item.
     /// </summary>
     public class FrameworkTemplate : DependencyObject
     {
+        internal System.Xml.Linq.XElement Element { get; set; }
+
+        internal object Root { get; set; }
     }
 
     public class DataTemplate : FrameworkTemplate

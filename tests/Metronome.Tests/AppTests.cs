@@ -59,12 +59,12 @@ namespace Metronome.Tests
             // Tempo 120: five beats take two seconds; the fourth wraps to the first.
             var output = Phone.Capture(() =>
             {
-                main.StartStopCommand.Execute(null);
+                Phone.TapButton("StartStopButton");
                 Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.UserIdleDetectionMode);
                 Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.ApplicationIdleDetectionMode);
                 Phone.WaitFor(() => played.Count == 5);
                 clock.Stop();
-                main.StartStopCommand.Execute(null);
+                Phone.TapButton("StartStopButton");
             });
 
             Assert.Equal(new[] { beats[0], beats[1], beats[2], beats[0], beats[1] }, played);
@@ -82,9 +82,9 @@ namespace Metronome.Tests
 
             // A new start begins on the first beat again.
             played.Clear();
-            main.StartStopCommand.Execute(null);
+            Phone.TapButton("StartStopButton");
             Phone.WaitFor(() => played.Count == 1);
-            main.StartStopCommand.Execute(null);
+            Phone.TapButton("StartStopButton");
             Assert.Same(beats[0], played.Single());
         }
 
@@ -92,13 +92,13 @@ namespace Metronome.Tests
         public void TappingABeatCyclesItsState()
         {
             Phone.Start();
-            var beat = Phone.Main.DataStorage.Beats[0];
+            var beat = Phone.Main.DataStorage.Beats[1];
 
-            Phone.Main.BeatStateToggleCommand.Execute(beat);
+            Phone.TapItem("Beats", 2);
             Assert.Equal(BeatState.Strong, beat.State);
-            Phone.Main.BeatStateToggleCommand.Execute(beat);
+            Phone.TapItem("Beats", 2);
             Assert.Equal(BeatState.Mute, beat.State);
-            Phone.Main.BeatStateToggleCommand.Execute(beat);
+            Phone.TapItem("Beats", 2);
             Assert.Equal(BeatState.Default, beat.State);
         }
 
@@ -109,29 +109,32 @@ namespace Metronome.Tests
             Phone.Tap("Settings");
             var page = Assert.IsType<SettingsPage>(Phone.Page);
             var settings = (SettingsPageViewModel)page.DataContext;
-
-            settings.DataStorage.TempoIndex = 26;
-            Assert.Equal(120, settings.DataStorage.CurrentTempo.Value);
-            Assert.Equal("Allegro", settings.DataStorage.CurrentTempo.Description);
-
-            settings.BeatPlayerService.BeatsCount = 6;
-            Assert.Equal(new[] { BeatState.Default, BeatState.Default, BeatState.Default, BeatState.Strong, BeatState.Default, BeatState.Default }, settings.DataStorage.Beats.Select(b => b.State));
-            settings.BeatPlayerService.BeatsCount = 2;
-            Assert.Equal(new[] { BeatState.Default, BeatState.Default }, settings.DataStorage.Beats.Select(b => b.State));
-
-            settings.DataStorage.SoundIndex = 2;
-            Assert.Equal("Metronome", settings.DataStorage.CurrentSound.Description);
-
-            // The sliders round to whole values and keep beats at 1 or more, sound at 0 or more.
             var tempo = (Slider)page.FindName("TempoSlider");
             var beats = (Slider)page.FindName("BeatsSlider");
             var sound = (Slider)page.FindName("SoundSlider");
+            Assert.Equal(new double[] { 10, 4, 0 }, new[] { tempo.Value, beats.Value, sound.Value });
+
+            tempo.Value = 26;
+            Assert.Equal(120, settings.DataStorage.CurrentTempo.Value);
+            Assert.Equal("Allegro", settings.DataStorage.CurrentTempo.Description);
+
+            beats.Value = 6;
+            Assert.Equal(new[] { BeatState.Default, BeatState.Default, BeatState.Default, BeatState.Strong, BeatState.Default, BeatState.Default }, settings.DataStorage.Beats.Select(b => b.State));
+            beats.Value = 2;
+            Assert.Equal(new[] { BeatState.Default, BeatState.Default }, settings.DataStorage.Beats.Select(b => b.State));
+
+            sound.Value = 2;
+            Assert.Equal("Metronome", settings.DataStorage.CurrentSound.Description);
+
+            // The sliders round to whole values and keep beats at 1 or more, sound at 0 or more;
+            // the value they hold then is what reaches the settings.
             tempo.Value = 3.6;
             beats.Value = 0.3;
             sound.Value = -0.6;
             Assert.Equal(4, tempo.Value);
             Assert.Equal(1, beats.Value);
             Assert.Equal(0, sound.Value);
+            Assert.Equal(new[] { 4, 1, 0 }, new[] { settings.DataStorage.TempoIndex, settings.BeatPlayerService.BeatsCount, settings.DataStorage.SoundIndex });
         }
 
         [Fact]
@@ -144,11 +147,13 @@ namespace Metronome.Tests
 
             // At tempo 40 the second beat would come 1.5 seconds after the first; the restart plays
             // the first beat again at once.
-            main.StartStopCommand.Execute(null);
+            Phone.TapButton("StartStopButton");
             Phone.WaitFor(() => played.Count == 1);
-            main.DataStorage.TempoIndex = 26;
+            Phone.Tap("Settings");
+            ((Slider)Phone.Page.FindName("TempoSlider")).Value = 26;
             var restarted = SpinWait.SpinUntil(() => played.Count == 2, 1000);
-            main.StartStopCommand.Execute(null);
+            App.RootFrame.GoBack();
+            Phone.TapButton("StartStopButton");
 
             Assert.True(restarted);
             Assert.Equal(new[] { main.DataStorage.Beats[0], main.DataStorage.Beats[0] }, played);
@@ -217,8 +222,8 @@ namespace Metronome.Tests
 
             var output = Phone.Capture(() =>
             {
-                about.RateCommand.Execute(null);
-                about.DonateCommand.Execute(null);
+                Phone.TapButton("RateButton");
+                Phone.TapButton("DonateButton");
             });
             Assert.Contains("Store: review task", output);
             Assert.Contains("Store: purchase requested for metronome_donate", output);
@@ -228,7 +233,7 @@ namespace Metronome.Tests
             try
             {
                 CurrentApp.LicenseInformation.ProductLicenses["metronome_donate"] = new ProductLicense { IsActive = true };
-                output = Phone.Capture(() => about.DonateCommand.Execute(null));
+                output = Phone.Capture(() => Phone.TapButton("DonateButton"));
                 Assert.Contains("Store: fulfillment reported for metronome_donate", output);
                 Assert.Equal("Thank you very much for your donation!", about.DonateInformation);
             }

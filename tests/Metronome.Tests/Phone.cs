@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
+using System.Windows.Controls;
 using Metronome;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -56,6 +57,22 @@ namespace Metronome.Tests
         public static void Tap(string text)
         {
             Page.ApplicationBar.Buttons.Cast<ApplicationBarIconButton>().Single(b => b.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// Taps the page's button of that x:Name, as the host's "tap NAME" does.
+        /// </summary>
+        public static void TapButton(string name)
+        {
+            ((Button)Page.FindName(name)).PerformClick();
+        }
+
+        /// <summary>
+        /// Taps the button of the item numbered from 1 of the named items control ("tap NAME N").
+        /// </summary>
+        public static void TapItem(string name, int number)
+        {
+            ((ItemsControl)Page.FindName(name)).ButtonOf(number - 1).PerformClick();
         }
 
         /// <summary>
