@@ -148,6 +148,11 @@ namespace System.Windows.Controls
     {
         private double value;
 
+        public Slider()
+        {
+            this.Maximum = 1;
+        }
+
         public event EventHandler<RoutedPropertyChangedEventArgs<double>> ValueChanged;
 
         /// <summary>
@@ -155,9 +160,14 @@ namespace System.Windows.Controls
         /// </summary>
         internal BindingExpression ValueBinding { get; set; }
 
+        public double Minimum { get; set; }
+
+        public double Maximum { get; set; }
+
         /// <summary>
-        /// Setting a new value raises ValueChanged with the old and the new value; then a TwoWay
-        /// binding takes the value the slider holds back to its source.
+        /// A value set is held between Minimum and Maximum; a new value then raises ValueChanged with
+        /// the old and the new value, and a TwoWay binding takes the value the slider holds back to
+        /// its source.
         /// </summary>
         public double Value
         {
@@ -169,6 +179,7 @@ namespace System.Windows.Controls
             set
             {
                 var oldValue = this.value;
+                value = Math.Max(this.Minimum, Math.Min(this.Maximum, value));
                 if (oldValue == value)
                 {
                     return;

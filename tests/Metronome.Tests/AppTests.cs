@@ -135,6 +135,11 @@ namespace Metronome.Tests
             Assert.Equal(1, beats.Value);
             Assert.Equal(0, sound.Value);
             Assert.Equal(new[] { 4, 1, 0 }, new[] { settings.DataStorage.TempoIndex, settings.BeatPlayerService.BeatsCount, settings.DataStorage.SoundIndex });
+
+            // Past its Maximum a slider holds its Maximum.
+            beats.Value = 20;
+            sound.Value = 9;
+            Assert.Equal(new[] { 16, 4 }, new[] { settings.BeatPlayerService.BeatsCount, settings.DataStorage.SoundIndex });
         }
 
         [Fact]
