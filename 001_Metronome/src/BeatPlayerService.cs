@@ -128,7 +128,10 @@ namespace Metronome
                 // only user idle detection is restored here.
                 this.timer.Change(Timeout.InfiniteTimeSpan, TimeSpan.Zero);
                 this.CurrentBeat = null;
-                this.nextBeatIndex = 0;
+                lock (this.dataStorage.Beats)
+                {
+                    this.nextBeatIndex = 0;
+                }
                 PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;
             }
         }
@@ -174,7 +177,8 @@ namespace Metronome
 
             lock (this.dataStorage.Beats)
             {
-                if (this.dataStorage.Beats.Count == 0)
+                // A callback still in flight when playing stops neither plays nor moves the index.
+                if (this.dataStorage.Beats.Count == 0 || !this.IsEnabled)
                 {
                     return;
                 }
@@ -198,7 +202,10 @@ namespace Metronome
             Deployment.Current.Dispatcher.BeginInvoke(
                 () =>
                 {
-                    this.CurrentBeat = beat;
+                    if (this.IsEnabled)
+                    {
+                        this.CurrentBeat = beat;
+                    }
                 }
                 );
         }

@@ -15,6 +15,7 @@ namespace Metronome
         {
             var stream = Application.GetResourceStream(new Uri("/Metronome;component/" + resourcePath, UriKind.Relative));
             var soundEffect = SoundEffect.FromStream(stream.Stream);
+            stream.Stream.Dispose();
             this.sound = soundEffect.CreateInstance();
         }
 

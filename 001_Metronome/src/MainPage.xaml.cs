@@ -17,7 +17,7 @@ namespace Metronome
             DataContext = viewModel;
 
             // Replaces the application bar texts with localized strings from the resources.
-            ApplicationBarHelper.Localize(ApplicationBar, Resources.AppResources.ResourceManager);
+            ApplicationBarHelper.Localize(ApplicationBar, Metronome.Resources.AppResources.ResourceManager);
         }
 
         protected async override void OnNavigatedTo(NavigationEventArgs e)
