@@ -238,7 +238,8 @@ namespace Metronome.Tests
             Assert.Equal("hidden", Convert(byName, Visibility.Collapsed));
             Assert.Equal("else", Convert(byName, Visibility.Visible));
             byName.Cases.Add("Purple", "never");
-            Assert.Throws<ArgumentException>(() => Convert(byName, Visibility.Visible));
+            Assert.Equal("else", Convert(byName, Visibility.Visible));
+            Assert.Equal(Visibility.Visible, Convert(SwitchConverter.StringToVisibility, 5));
 
             var number = new SwitchConverter { Else = "else" };
             number.Cases.Add("1,5", "one and a half");

@@ -97,7 +97,7 @@ namespace SolveNor
 
         /// <summary>
         /// Returns true once value2 has the type of value1 or can be compared as it is; false when
-        /// neither value is IConvertible.
+        /// neither value is IConvertible, or value2 cannot be read as value1's type.
         /// </summary>
         private static bool TryConvert(CultureInfo culture, object value1, ref object value2)
         {
@@ -110,9 +110,16 @@ namespace SolveNor
             }
             else if (type1.IsEnum)
             {
-                // Enum names are parsed ignoring case; a name that is not defined throws instead
-                // of returning false.
-                value2 = Enum.Parse(type1, value2.ToString(), true);
+                // Enum names are parsed ignoring case; a name that is not defined does not match.
+                try
+                {
+                    value2 = Enum.Parse(type1, value2.ToString(), true);
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
+
                 return true;
             }
             else
@@ -122,8 +129,16 @@ namespace SolveNor
                 if (convertable1 != null && convertable2 != null)
                 {
                     // Uses the binding culture, so text like "1,5" reads as a decimal only in
-                    // cultures with a comma separator.
-                    value2 = System.Convert.ChangeType(value2, type1, culture);
+                    // cultures with a comma separator; text that is no such value does not match.
+                    try
+                    {
+                        value2 = System.Convert.ChangeType(value2, type1, culture);
+                    }
+                    catch (FormatException)
+                    {
+                        return false;
+                    }
+
                     return true;
                 }
             }

@@ -71,10 +71,16 @@ namespace SolveNor.Data
         }
 
         /// <summary>
-        /// The replaced item is not detached; only the new item is attached.
+        /// The replaced item is detached, then the new item is attached.
         /// </summary>
         protected override void SetItem(int index, T item)
         {
+            var subItem = this[index];
+            if (subItem != null)
+            {
+                subItem.Dettach();
+            }
+
             if (item != null)
             {
                 item.Attach(dataContext);
