@@ -37,8 +37,8 @@ namespace Metronome
         /// </summary>
         public AboutPageViewModel()
         {
-            var assemblyVersion = new AssemblyName(Assembly.GetExecutingAssembly().FullName);
-            this.Description = string.Format(Resources.AppResources.AboutPage_Description, assemblyVersion.Version);
+            var assemblyName = new AssemblyName(Assembly.GetExecutingAssembly().FullName);
+            this.Description = string.Format(Resources.AppResources.AboutPage_Description, assemblyName.Version);
 
             this.LoadDonateInformation();
 

@@ -206,9 +206,9 @@ namespace Metronome
         {
             try
             {
-                using (var getUserStoreForApplication = IsolatedStorageFile.GetUserStoreForApplication())
+                using (var isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    using (var isolatedStorageFileStream = getUserStoreForApplication.OpenFile("DataStorage.xml", System.IO.FileMode.Create))
+                    using (var isolatedStorageFileStream = isolatedStorageFile.OpenFile("DataStorage.xml", System.IO.FileMode.Create))
                     {
                         var xmlSerializer = new XmlSerializer(typeof(DataStorage));
                         xmlSerializer.Serialize(isolatedStorageFileStream, this);
@@ -228,9 +228,9 @@ namespace Metronome
         {
             try
             {
-                using (var getUserStoreForApplication = IsolatedStorageFile.GetUserStoreForApplication())
+                using (var isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    using (var isolatedStorageFileStream = getUserStoreForApplication.OpenFile("DataStorage.xml", System.IO.FileMode.Open))
+                    using (var isolatedStorageFileStream = isolatedStorageFile.OpenFile("DataStorage.xml", System.IO.FileMode.Open))
                     {
                         var xmlSerializer = new XmlSerializer(typeof(DataStorage));
                         // XmlSerializer runs the constructor first, so Tempos and Sounds exist

@@ -22,7 +22,7 @@ namespace Metronome
         private TimeSpan totalTime;
         private DateTime sessionTime;
 
-        private bool timerStared;
+        private bool timerStarted;
         private bool messageShown;
 
         public static DonateService Current
@@ -48,7 +48,7 @@ namespace Metronome
         /// </summary>
         public void StartMessageTimer()
         {
-            if (this.timerStared) {
+            if (this.timerStarted) {
                 return;
             }
 
@@ -57,7 +57,7 @@ namespace Metronome
             }
 
             this.sessionTime = DateTime.Now;
-            this.timerStared = true;
+            this.timerStarted = true;
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace Metronome
         /// </summary>
         public void StopMessageTimer()
         {
-            if (!this.timerStared) {
+            if (!this.timerStarted) {
                 return;
             }
 
             this.totalTime += DateTime.Now - this.sessionTime;
             IsolatedStorageSettings.ApplicationSettings[keyTotalTime] = this.totalTime;
-            this.timerStared = false;
+            this.timerStarted = false;
         }
 
         public bool IsDonateComplited()
