@@ -112,17 +112,17 @@ namespace SolveNor.Data
         /// <summary>
         /// Attach to a context. Context detaches self when it is no needed any more.
         /// </summary>
-        public virtual void Attach(DataContext dataStorage)
+        public virtual void Attach(DataContext dataContext)
         {
             // Items already in the collection join the context; attaching does not mark it
             // changed.
-            this.dataContext = dataStorage;
+            this.dataContext = dataContext;
 
             foreach (var subItem in this)
             {
                 if (subItem != null)
                 {
-                    subItem.Attach(dataStorage);
+                    subItem.Attach(dataContext);
                 }
             }
         }
