@@ -44,7 +44,7 @@ namespace SolveNor
         /// </summary>
         public object Else
         {
-            get { return (object)GetValue(ElseProperty); }
+            get { return GetValue(ElseProperty); }
             set { SetValue(ElseProperty, value); }
         }
 
