@@ -14,7 +14,7 @@ using Xunit;
 namespace Metronome.Tests
 {
     /// <summary>
-    /// The app's jobs (A1 to A8), run as the host runs them: App, its pages and their view models.
+    /// The app run as the host runs it: App, its pages and their view models.
     /// </summary>
     public class AppTests
     {

@@ -19,7 +19,7 @@ using Xunit;
 namespace Metronome.Tests
 {
     /// <summary>
-    /// SolveNor's jobs (L1 to L8) through its public calls, and the app's SquareGrid (L9).
+    /// SolveNor through its public calls, and the app's SquareGrid.
     /// </summary>
     public class LibraryTests
     {
